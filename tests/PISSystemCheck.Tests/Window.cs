@@ -33,7 +33,7 @@ namespace PISSystemCheck.Tests
         }
 
         /// <summary>Closes the open message boxes (Mono's MessageBoxForm) and returns their texts.</summary>
-        public static IEnumerable<string> AnswerMessageBoxes()
+        private static IEnumerable<string> AnswerMessageBoxes()
         {
             foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => !(f is Form2)).ToList())
             {
