@@ -52,7 +52,7 @@ namespace PISSystemCheck.Tests
                 }
                 Assert.False(window.Get<Label>("SignControlResult").Visible);
                 Assert.False(window.Get<Button>("SetSignControlBtn").Enabled);
-                window.WaitFor(() => File.Exists(history));
+                Window.WaitFor(() => File.Exists(history));
                 Assert.Equal("http://moica.nat.gov.tw/rao_plugin.html\n", File.ReadAllText(history));
                 Assert.Single(window.Messages);
             }
@@ -65,18 +65,15 @@ namespace PISSystemCheck.Tests
             var server = Process.Start("python3", "\"" + Path.Combine(Machine.Stubs, "adobe-server.py") + "\"");
             try
             {
-                var watch = Stopwatch.StartNew();
-                while (!Listening() && watch.Elapsed < TimeSpan.FromSeconds(20))
-                    System.Threading.Thread.Sleep(50);
-
+                Window.WaitFor(Listening);
                 using (var window = PressAdobeButton())
                 {
                     var bar = window.Get<ProgressBar>("progressBar2");
-                    window.WaitFor(() => !bar.Visible);
+                    Window.WaitFor(() => !bar.Visible);
                     Assert.Empty(window.Messages);
                     Assert.Equal(100, bar.Value);
                     Assert.Equal(File.ReadAllBytes(Path.Combine(root, "www/pub/adobe/reader/win/AcrobatDC/1500720033/AcroRdrDC1500720033_zh_TW.exe")), File.ReadAllBytes(InstallFile));
-                    window.WaitFor(() => File.Exists(InstallFile + ".started"));
+                    Window.WaitFor(() => File.Exists(InstallFile + ".started"));
                 }
             }
             finally
@@ -104,7 +101,7 @@ namespace PISSystemCheck.Tests
         {
             using (var window = PressAdobeButton())
             {
-                window.WaitFor(() => window.Messages.Count == 1);
+                Window.WaitFor(() => window.Messages.Count == 1);
                 Assert.False(window.Get<ProgressBar>("progressBar2").Visible);
                 Assert.NotEmpty(window.Messages[0]);
                 Assert.False(File.Exists(InstallFile + ".started"));

@@ -53,7 +53,7 @@ namespace PISSystemCheck.Tests
         }
 
         /// <summary>Runs the message loop until done() holds, for 20 seconds at most.</summary>
-        public void WaitFor(Func<bool> done)
+        public static void WaitFor(Func<bool> done)
         {
             var watch = Stopwatch.StartNew();
             while (!done() && watch.Elapsed < TimeSpan.FromSeconds(20))
