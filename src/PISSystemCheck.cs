@@ -227,8 +227,8 @@ namespace PISSystemCheck
         private void SetAdobeBtn_Click(object sender, EventArgs e)
         {
             string fileUri = @"https://ardownload.adobe.com/pub/adobe/reader/win/AcrobatDC/1500720033/AcroRdrDC1500720033_zh_TW.exe";
-            string myDocPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            string installFile = Path.Combine(myDocPath, "AcroRdrDC1500720033_zh_TW.exe");
+            string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            string installFile = Path.Combine(appDataPath, "AcroRdrDC1500720033_zh_TW.exe");
 
             try
             {
