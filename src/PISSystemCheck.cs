@@ -114,7 +114,7 @@ namespace PISSystemCheck
                                 }
                             }
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
 
                         }
@@ -264,7 +264,7 @@ namespace PISSystemCheck
                 {
                     System.Diagnostics.Process.Start(e.UserState.ToString());
                 }
-                catch (Exception ex) { }
+                catch (Exception) { }
             }
         }
 
@@ -550,8 +550,7 @@ namespace PISSystemCheck
 
         public static void AddSite(string address)
         {
-            long test;
-            if (long.TryParse(address.Replace(".", ""), out test))
+            if (long.TryParse(address.Replace(".", ""), out _))
             {
                 var ipList = address.Split(new[] { "." }, StringSplitOptions.None);
                 AddIpAddress(ipList);
