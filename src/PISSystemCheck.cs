@@ -641,7 +641,7 @@ namespace PISSystemCheck
             string domainName = segmentList[1] + "." + segmentList[2];
             currentUser.GetOrCreateSubKey(DOMAINS_KEY, domainName);
             string domainPrefix = segmentList[0];
-            RegistryKey subDomainRegistryKey = currentUser.GetOrCreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\ZoneMap\Domains\" + domainName, domainPrefix);
+            RegistryKey subDomainRegistryKey = currentUser.GetOrCreateSubKey(DOMAINS_KEY + "\\" + domainName, domainPrefix);
             SetDomainNameValue(subDomainRegistryKey);
         }
 
@@ -651,7 +651,7 @@ namespace PISSystemCheck
             string domainName = segmentList[1] + "." + segmentList[2] + "." + segmentList[3];
             currentUser.GetOrCreateSubKey(DOMAINS_KEY, domainName);
             string domainPrefix = segmentList[0];
-            RegistryKey subDomainRegistryKey = currentUser.GetOrCreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\ZoneMap\Domains\" + domainName, domainPrefix);
+            RegistryKey subDomainRegistryKey = currentUser.GetOrCreateSubKey(DOMAINS_KEY + "\\" + domainName, domainPrefix);
             SetDomainNameValue(subDomainRegistryKey);
         }
 
@@ -668,7 +668,7 @@ namespace PISSystemCheck
         private static void SetTrustedSiteSetting()
         {
             var currentUser = Registry.CurrentUser;
-            RegistryKey zoneTwo = currentUser.GetOrCreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\Zones", "2");
+            RegistryKey zoneTwo = currentUser.GetOrCreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\Zones", TRUSTED_SITE_CODE.ToString());
             if (zoneTwo != null)
                 zoneTwo.SetValue("2200", "0", RegistryValueKind.DWord);
         }
