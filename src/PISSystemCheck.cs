@@ -90,13 +90,14 @@ namespace PISSystemCheck
         private bool SignControlDiag()
         {
             // Uninstall
-            // 64 位元系統的 32 位元應用程式查看 WOW6432Node
+            // 64 位元系統的 32 位元應用程式查看 WOW6432Node，其餘查看 Uninstall
             string regRootPath = @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall";
 
-            using (RegistryKey rootKey = Registry.LocalMachine.OpenSubKey(regRootPath))
+            foreach (string rootPath in new[] { regRootPath, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall" })
+            using (RegistryKey rootKey = Registry.LocalMachine.OpenSubKey(rootPath))
             {
                 if (rootKey == null)
-                    return false;
+                    continue;
 
                 foreach (string subKeyName in rootKey.GetSubKeyNames())
                 {

@@ -38,8 +38,11 @@ namespace PISSystemCheck.Tests
 
                 Registry.LocalMachine.DeleteSubKeyTree(Uninstall + "{AcroRead}");
                 Machine.Install(Uninstall32 + "{AcroRead}", "Adobe Acrobat Reader DC");
+                Registry.LocalMachine.DeleteSubKeyTree(Uninstall32 + "{SignControl}");
+                Machine.Install(Uninstall + "{SignControl}", "跨平台網頁元件 1.3.4");
                 window.Click("ChkBtn");
                 AssertResult(window, "AdobeResult", "SetAdobeBtn", "已安裝", Color.Blue);
+                AssertResult(window, "SignControlResult", "SetSignControlBtn", "已安裝", Color.Blue);
             }
         }
 
