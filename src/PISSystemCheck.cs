@@ -583,9 +583,10 @@ namespace PISSystemCheck
                 {
                     var siteUri = new Uri(domain);
                     var seg = siteUri.Host.Split('.');
-                    if (domainRegistryKey.GetSubKeyNames().Any(c => c == string.Join(".", seg, 1, seg.Length - 1)))
+                    using (var hostKey = domainRegistryKey.OpenSubKey(string.Join(".", seg, 1, seg.Length - 1) + "\\" + seg[0]))
                     {
-                        result = true;
+                        if (hostKey != null && Convert.ToInt32(hostKey.GetValue(siteUri.Scheme, hostKey.GetValue(ALL_PROTOCOL))) == TRUSTED_SITE_CODE)
+                            result = true;
                     }
                 }
             }

@@ -51,9 +51,13 @@ namespace PISSystemCheck.Tests
         {
             Machine.Clear();
             Machine.ZoneMapDefaults();
+            using (RegistryKey other = Registry.CurrentUser.CreateSubKey(Domains + @"cityportal.gov.example\other"))
+                other.SetValue("https", 2);
+            Registry.CurrentUser.CreateSubKey(Domains + @"cityportal.gov.example\pay").Close();
             using (var window = new Window())
             {
                 window.Click("ChkBtn");
+                AssertResult(window, "TrustSiteResult", "SetTrustSiteBtn", "未設定", Color.Red);
                 window.Click("SetTrustSiteBtn");
                 Assert.Equal(new[] { "設定完成!" }, window.Messages);
                 foreach (string host in new[] { @"cityportal.gov.example\pay", @"cityportal.gov.example\uatpay" })
