@@ -560,7 +560,7 @@ namespace PISSystemCheck
             {
                 var uri = new Uri(address);
                 string[] domainSplit = uri.Host.Split(new[] { "." }, StringSplitOptions.None);
-                AddDomainName(domainSplit);
+                AddDomainName(domainSplit, uri.Scheme);
                 SetTrustedSiteSetting();
             }
         }
@@ -613,56 +613,56 @@ namespace PISSystemCheck
             throw new Exception("No range slot can be used.");
         }
 
-        private static void AddDomainName(string[] segmentList)
+        private static void AddDomainName(string[] segmentList, string protocol)
         {
             if (segmentList.Length == 2)
             {
-                AddTwoSegmentDomainName(segmentList);
+                AddTwoSegmentDomainName(segmentList, protocol);
             }
             else if (segmentList.Length == 3)
             {
-                AddThreeSegmentDomainName(segmentList);
+                AddThreeSegmentDomainName(segmentList, protocol);
             }
             else
             {
-                AddFourSegmentDomainName(segmentList);
+                AddFourSegmentDomainName(segmentList, protocol);
             }
         }
 
-        private static void AddTwoSegmentDomainName(string[] segmentList)
+        private static void AddTwoSegmentDomainName(string[] segmentList, string protocol)
         {
             var currentUser = Registry.CurrentUser;
             string domainName = segmentList[0] + "." + segmentList[1];
             RegistryKey subDomainRegistryKey = currentUser.GetOrCreateSubKey(DOMAINS_KEY, domainName);
-            SetDomainNameValue(subDomainRegistryKey);
+            SetDomainNameValue(subDomainRegistryKey, protocol);
         }
 
-        private static void AddThreeSegmentDomainName(string[] segmentList)
+        private static void AddThreeSegmentDomainName(string[] segmentList, string protocol)
         {
             var currentUser = Registry.CurrentUser;
             string domainName = segmentList[1] + "." + segmentList[2];
             currentUser.GetOrCreateSubKey(DOMAINS_KEY, domainName);
             string domainPrefix = segmentList[0];
             RegistryKey subDomainRegistryKey = currentUser.GetOrCreateSubKey(DOMAINS_KEY + "\\" + domainName, domainPrefix);
-            SetDomainNameValue(subDomainRegistryKey);
+            SetDomainNameValue(subDomainRegistryKey, protocol);
         }
 
-        private static void AddFourSegmentDomainName(string[] segmentList)
+        private static void AddFourSegmentDomainName(string[] segmentList, string protocol)
         {
             var currentUser = Registry.CurrentUser;
             string domainName = segmentList[1] + "." + segmentList[2] + "." + segmentList[3];
             currentUser.GetOrCreateSubKey(DOMAINS_KEY, domainName);
             string domainPrefix = segmentList[0];
             RegistryKey subDomainRegistryKey = currentUser.GetOrCreateSubKey(DOMAINS_KEY + "\\" + domainName, domainPrefix);
-            SetDomainNameValue(subDomainRegistryKey);
+            SetDomainNameValue(subDomainRegistryKey, protocol);
         }
 
-        private static void SetDomainNameValue(RegistryKey subDomainRegistryKey)
+        private static void SetDomainNameValue(RegistryKey subDomainRegistryKey, string protocol)
         {
             object domainValue = subDomainRegistryKey.GetValue(ALL_PROTOCOL);
             if (domainValue == null || Convert.ToInt32(domainValue) != TRUSTED_SITE_CODE)
             {
-                subDomainRegistryKey.SetValue(HTTPS_PROTOCOL, TRUSTED_SITE_CODE, RegistryValueKind.DWord);
+                subDomainRegistryKey.SetValue(protocol, TRUSTED_SITE_CODE, RegistryValueKind.DWord);
 
             }
         }

@@ -60,9 +60,10 @@ namespace PISSystemCheck.Tests
                 AssertResult(window, "TrustSiteResult", "SetTrustSiteBtn", "未設定", Color.Red);
                 window.Click("SetTrustSiteBtn");
                 Assert.Equal(new[] { "設定完成!" }, window.Messages);
-                foreach (string host in new[] { @"cityportal.gov.example\pay", @"cityportal.gov.example\uatpay" })
-                    using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Domains + host))
-                        Assert.Equal(2, key.GetValue("https"));
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Domains + @"cityportal.gov.example\pay"))
+                    Assert.Equal(2, key.GetValue("https"));
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Domains + @"cityportal.gov.example\uatpay"))
+                    Assert.Equal(2, key.GetValue("http"));
                 using (RegistryKey zone = Registry.CurrentUser.OpenSubKey(Machine.InternetSettings + @"Zones\2"))
                     Assert.Equal(0, zone.GetValue("2200"));
 
