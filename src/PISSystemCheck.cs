@@ -265,7 +265,10 @@ namespace PISSystemCheck
                 {
                     System.Diagnostics.Process.Start(e.UserState.ToString());
                 }
-                catch (Exception) { }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("安裝失敗!原因:" + ex.Message);
+                }
             }
         }
 
