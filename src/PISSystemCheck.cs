@@ -254,6 +254,7 @@ namespace PISSystemCheck
 
         private void Adobe_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            ((WebClient)sender).Dispose();
             progressBar2.Visible = false;
             if (e.Error != null)
             {
