@@ -698,12 +698,13 @@ namespace PISSystemCheck
 
         public static RegistryKey CreateSubKey(this RegistryKey registryKey, string parentString, string subString)
         {
-            RegistryKey parentKey = registryKey.OpenSubKey(parentString, true);
+            using (RegistryKey parentKey = registryKey.OpenSubKey(parentString, true))
+            {
+                if (parentKey == null)
+                    throw new Exception("BUG : parent key " + parentString + " is not exist.");
 
-            if (parentKey == null)
-                throw new Exception("BUG : parent key " + parentString + " is not exist.");
-
-            return parentKey.CreateSubKey(subString);
+                return parentKey.CreateSubKey(subString);
+            }
         }
     }
 }
